@@ -239,7 +239,7 @@ public class RotmgController : MonoBehaviour {
 		// Use a Dialog Box to show a progress indication so the user knows the app hasn't frozen or crashed
 		DialogBoxController dialogBoxController = DialogBoxController.Instance;
 		string[] animationStrings = new string[] { "Downloading...", "Downloading.", "Downloading.." };
-		dialogBoxController.OpenDialogBox (new DialogBox.Parameters ("Downloading...", DialogBox.ButtonType.None, true, animationStateStrings: animationStrings, animationWaitTime: 0.7f));
+		dialogBoxController.OpenDialogBox (new DialogBox.Parameters ("Downloading...", DialogBox.ButtonType.None, true, animatedText: animationStrings, secondsPerFrame: 0.7f));
 		// Fetch the LatestRotmgDataVersion and verify that it is different from the LocalDataVersion
 		RotmgDataDownloader.Instance.DownloadLatestRotmgDataVersion (HandleLatestRotmgDataVersionThenDownloadRotmgData);
 	}
