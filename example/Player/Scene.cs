@@ -115,7 +115,7 @@ public static class Scene
         Set(rateAppController, "m_RateAppUrl", RateAppUrl);
         Set(rateAppController, "m_RateAppPanel", ratePanel);
         Transform rateButtons = ratePanel.transform.FindChild("Buttons");
-        OnClick(NewButton(rateButtons, "Rate", "Rate"), rateAppController.RateApp, ratePanel);
+        OnClick(NewButton(rateButtons, "Rate", "Rate Now"), rateAppController.RateApp, ratePanel);
         OnClick(NewButton(rateButtons, "Later", "Later"), rateAppController.RateAppLater, ratePanel);
         OnClick(NewButton(rateButtons, "Never", "Never"), rateAppController.NeverRateApp, ratePanel);
 

@@ -1,0 +1,298 @@
+using System.Linq;
+using Holoville.HOTween;
+using Soomla.Store;
+using Table;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// One test a job of shared/JOBS.md (J2 to J4 are in UpdateTests), through the player's scene.
+/// </summary>
+public class JobTests
+{
+    static string[] Lines(Game game)
+    {
+        return game.Screen.Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
+    }
+
+    [Fact]
+    public void J1_StartShowsTheMainMenuWithItsTitleBar()
+    {
+        using (var game = new Game())
+        {
+            string[] lines = Lines(game);
+            Assert.Equal(new[] { "[Info]", "ROTMG Guide", "[Search]", "[Price Guide]", "[All Items]" }, lines.Take(5));
+            Assert.Equal(new[] { "[Purchase/Restore Full App]", "[Rate App]", "[Settings]" }, lines.Skip(6).Take(3));
+        }
+    }
+
+    [Fact]
+    public void J5_PriceGuideListsValuesUnderTypesAndLocksFullVersionItems()
+    {
+        using (var game = new Game())
+        {
+            game.Tap("Price Guide");
+            string[] lines = Lines(game);
+            Assert.Equal("Price Guide", lines[1]);
+            Assert.Equal(new[] { "[Potion of Attack (3)]", "<image Potion of Attack>", "[Potion of Defense (4)]" }, lines.Skip(3).Take(3));
+            Assert.Equal(new[] { "Greater Potions", "[***Full-Version Only Item***]", "[***Full-Version Only Item***]", "Swords", "[Sword of Acclaim (8)]" }, lines.Skip(10).Take(5));
+            Assert.DoesNotContain("Iron Blade", game.Screen);
+            Assert.Equal("Stat Potions", lines.Last());
+
+            game.Tap("***Full-Version");
+            Assert.Contains("The Full Version is required", game.Screen);
+        }
+    }
+
+    [Fact]
+    public void J6_AllItemsListsCategoriesThatNeedTheFullVersion()
+    {
+        using (var game = new Game())
+        {
+            game.Tap("All Items");
+            Assert.Equal(new[] { "[Potions]", "[Weapons]", "[Abilities]", "[Armor]", "[Rings]" }, Lines(game).Skip(3));
+
+            game.Tap("Weapons");
+            Assert.Contains("The Full Version is required", game.Screen);
+            Assert.Equal("All Items", Lines(game)[1]);
+        }
+    }
+
+    [Fact]
+    public void J7_TappingAnItemOpensItsInfo()
+    {
+        using (var game = new Game())
+        {
+            game.Tap("Price Guide");
+            game.Tap("Potion of Attack");
+            Assert.Equal(new[] { "[Back]", "Item Info", "Potion of Attack", "<image Potion of Attack>", "Value: 3 Type: Stat Potions Nicknames: Att", "Permanently raises Attack by one." }, Lines(game));
+        }
+    }
+
+    [Fact]
+    public void J8_SearchUpdatesAfterAPauseInTyping()
+    {
+        using (var game = new Game())
+        {
+            game.Tap("Search");
+            Assert.Equal("Search Items", Lines(game)[1]);
+            Scene.Type("SWO");
+            game.Run(0.3f);
+            Scene.Type("R");
+            game.Run(0.3f);
+            Assert.Contains("Searching...", game.Screen);
+            Assert.DoesNotContain("Sword", game.Screen.Replace("SWOR", ""));
+
+            game.Run(0.3f);
+            Assert.Equal(new[] { "SWOR", "[Sword of Acclaim (8)]", "[Crystal Sword (4)]" }, Lines(game).Skip(2));
+
+            Scene.Type("");
+            game.Run(1f);
+            Assert.Equal(2, Lines(game).Length);
+
+            Scene.Type("zzz");
+            game.Run(1f);
+            Assert.Equal("No Results Found", Lines(game).Last());
+        }
+    }
+
+    [Fact]
+    public void J9_ScreensSlideOnABackStack()
+    {
+        using (var game = new Game())
+        {
+            Assert.True(Scene.Tap("Price Guide"));
+            game.Run(0.3f);
+            Assert.False(Scene.Tap("Potion of Attack"));
+            Assert.Equal("ROTMG Guide", Lines(game)[1]);
+            game.Run(0.3f);
+            Assert.Equal("Price Guide", Lines(game)[1]);
+
+            game.Tap("Potion of Attack");
+            game.Tap("Back");
+            Assert.Equal("Price Guide", Lines(game)[1]);
+
+            Input.touchCount = 1;
+            game.Run(0.1f);
+            Input.touchCount = 0;
+            game.Run(1f);
+            Assert.Equal(new[] { "[Info]", "ROTMG Guide", "[Search]", "[Price Guide]" }, Lines(game).Take(4));
+        }
+    }
+
+    [Fact]
+    public void J10_RowsShowInChunksAsTheTableScrollsAndTheTitlePinsTheCategory()
+    {
+        using (var game = new Game())
+        {
+            game.Tap("Price Guide");
+            Assert.DoesNotContain("Ring of the Pyramid", game.Screen);
+
+            Scene.Scroll(4500f);
+            game.Run(0.1f);
+            Assert.Contains("[Ring of the Pyramid (4)]", game.Screen);
+            Assert.DoesNotContain("Potion of Attack", game.Screen);
+            Assert.Equal("Rings", Lines(game).Last());
+
+            Scene.Scroll(-4500f);
+            game.Run(0.1f);
+            Assert.Contains("[Potion of Attack (3)]", game.Screen);
+            Assert.DoesNotContain("Ring of the Pyramid", game.Screen);
+            Assert.Equal("Stat Potions", Lines(game).Last());
+        }
+    }
+
+    [Fact]
+    public void J11_PurchaseFailsUnpaidAndUnlocksWhenPaid()
+    {
+        using (var game = new Game())
+        {
+            Assert.True(Scene.Tap("Purchase/Restore Full App"));
+            Assert.Contains("Processing Transaction...", game.Screen);
+            game.Run(0.1f);
+            Assert.DoesNotContain("Processing Transaction...", game.Screen);
+            Assert.Contains("Failure. No Transaction Occurred.", game.Screen);
+            game.Tap("OK");
+
+            VirtualGoodsStorage.SetBalance(RotmgGuideStoreAssets.FULL_VERSION_LIFETIME_VIRTUALGOOD, 1);
+            StoreEvents.OnMarketPurchase(RotmgGuideStoreAssets.FULL_VERSION_LIFETIME_VIRTUALGOOD, "", null);
+            game.Run(0.1f);
+            Assert.Contains("Purchase/Restore Successful. Full Version Unlocked.", game.Screen);
+            Assert.Contains("[Banner ad removed]", game.Output.ToString());
+            game.Tap("OK");
+            Assert.DoesNotContain("Purchase/Restore", game.Screen);
+            Assert.Equal(0f, Scene.Find<TableView>().transform.parent.FindChild("BannerAd").GetComponent<RectTransform>().sizeDelta.y);
+
+            game.Tap("Price Guide");
+            Assert.Contains("[Potion of Life (8)]", game.Screen);
+            game.Tap("Back");
+            game.Tap("All Items");
+            game.Tap("Weapons");
+            Assert.Equal(new[] { "Weapons", "[Search]", "[Sword of Acclaim (8)]", "[Iron Blade]" }, Lines(game).Skip(1).Take(4));
+        }
+    }
+
+    [Fact]
+    public void J12_BannerShortensTheScreensAndIsRetriedAfterAFailure()
+    {
+        using (var game = new Game())
+        {
+            Assert.Contains("[Banner ad shown]", game.Output.ToString());
+            RectTransform mainMenu = Scene.Find<TableView>().GetComponent<RectTransform>();
+            Assert.Equal(150f, ((RectTransform)mainMenu.parent.FindChild("BannerAd")).sizeDelta.y);
+            Assert.Equal(1800f - 150f, mainMenu.rect.height);
+
+            game.Output.GetStringBuilder().Clear();
+            InMobiAndroidManager.onBannerRequestFailedEvent(IMErrorCode.NO_FILL);
+            game.Run(9.5f);
+            Assert.Equal("", game.Output.ToString());
+            game.Run(1f);
+            Assert.Contains("[Banner ad shown]", game.Output.ToString());
+        }
+    }
+
+    [Fact]
+    public void J13_InterstitialAfterSixScreenChangesOnceNinetySecondsHavePassed()
+    {
+        using (var game = new Game())
+        {
+            game.Run(91f, 1f);
+            foreach (string label in new[] { "Price Guide", "Back", "All Items", "Back", "Settings" })
+                game.Tap(label);
+            Assert.DoesNotContain("[Interstitial ad shown]", game.Output.ToString());
+            game.Tap("Back");
+            Assert.Contains("[Interstitial ad shown]", game.Output.ToString());
+        }
+    }
+
+    [Fact]
+    public void J14_RatePanelOnTheSecondStartAndRatingStopsAsking()
+    {
+        string dataPath;
+        using (var game = new Game())
+        {
+            dataPath = game.DataPath;
+            Assert.DoesNotContain("Please take a moment to rate it!", game.Screen);
+        }
+        using (var game = new Game(dataPath))
+        {
+            Assert.Contains("Please take a moment to rate it!", game.Screen);
+            game.Tap("Rate Now");
+            Assert.Contains("Opening URL: " + Scene.RateAppUrl, game.Output.ToString());
+            Assert.DoesNotContain("Please take a moment to rate it!", game.Screen);
+        }
+        PlayerPrefs.SetString("LastReminderTime", System.DateTime.Now.AddHours(-41).ToString());
+        using (var game = new Game(dataPath))
+        {
+            Assert.DoesNotContain("Please take a moment to rate it!", game.Screen);
+            game.Tap("Rate App");
+            Assert.Contains("Opening URL: " + Scene.RateAppUrl, game.Output.ToString());
+        }
+    }
+
+    [Fact]
+    public void J15_InfoButtonOpensTheAppInfoBox()
+    {
+        using (var game = new Game())
+        {
+            game.Tap("Info");
+            Assert.Contains("ROTMG Guide 1.0", game.Screen);
+            game.Tap("OK");
+            Assert.DoesNotContain("ROTMG Guide 1.0", game.Screen);
+        }
+    }
+
+    [Fact]
+    public void J16_SizesAreScaledFromTheVirtualScreenTheSameOnEveryRefresh()
+    {
+        string dataPath;
+        using (var firstStart = new Game())
+            dataPath = firstStart.DataPath;
+        using (var game = new Game(dataPath))
+        {
+            Text title = Scene.Find<TitleBar.TitleBarController>().transform.FindChild("Title").GetComponent<Text>();
+            RectTransform leftButton = (RectTransform)title.transform.parent.FindChild("Left");
+            HorizontalLayoutGroup titleLayout = title.transform.parent.GetComponent<HorizontalLayoutGroup>();
+            GridLayoutGroup rateButtons = Scene.Find<GridLayoutGroup>();
+            Assert.Equal("Buttons", rateButtons.transform.name);
+            for (int refresh = 0; refresh < 2; refresh++)
+            {
+                Scene.Find<AdjustFontForScreenSize>().Refresh();
+                Scene.Find<AdjustImageForScreenSize>().Refresh();
+                Scene.Find<AdjustHorizontalLayoutForScreenSize>().Refresh();
+                Scene.Find<AdjustGridLayoutForScreenSize>().Refresh();
+                Assert.Equal(60, title.fontSize);
+                Assert.Equal("(200, 100)", leftButton.sizeDelta.ToString());
+                Assert.Equal(new[] { 20, 20, 10, 10 }, new[] { titleLayout.padding.left, titleLayout.padding.right, titleLayout.padding.top, titleLayout.padding.bottom });
+                Assert.Equal(20f, titleLayout.spacing);
+                Assert.Equal("(300, 120)", rateButtons.cellSize.ToString());
+                Assert.Equal("(20, 20)", rateButtons.spacing.ToString());
+            }
+        }
+    }
+
+    [Fact]
+    public void J17_DialogBoxesOneAtATimeCallBackThenClose()
+    {
+        using (var game = new Game())
+        {
+            int okPressed = 0;
+            DialogBoxController.Instance.OpenDialogBox(new DialogBox.Parameters("First", DialogBox.ButtonType.OkCancel, true, () => okPressed++));
+            DialogBoxController.Instance.OpenDialogBox(new DialogBox.Parameters("Second", DialogBox.ButtonType.Ok));
+            Assert.Equal(new[] { "First", "[OK]", "[Cancel]" }, Lines(game).Skip(9));
+            game.Tap("OK");
+            Assert.Equal(1, okPressed);
+            Assert.Equal("[Settings]", Lines(game).Last());
+
+            DialogBoxController.Instance.OpenDialogBox(new DialogBox.Parameters("Wait", animatedText: new[] { "Wait", "Wait.", "Wait.." }, secondsPerFrame: 0.5f));
+            game.Run(0.5f, 0.25f);
+            Assert.Equal("Wait.", Lines(game).Last());
+            game.Run(1f, 0.25f);
+            Assert.Equal("Wait", Lines(game).Last());
+            DialogBoxController.Instance.CloseActiveDialogBox();
+            game.Run(0.1f);
+            Assert.Equal("[Settings]", Lines(game).Last());
+        }
+    }
+}
