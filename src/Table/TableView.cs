@@ -218,6 +218,7 @@ namespace Table
 
 			// Chunk tracking restarts at the top because the chunks are rebuilt from scratch.
 			m_CurrentRowChunkIndex = 0;
+			m_SecondaryActiveRowChunk = 0;
 		}
 
 		private void CreateTableViewChildObjects ()
