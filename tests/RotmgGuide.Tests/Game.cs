@@ -25,6 +25,7 @@ sealed class Game : IDisposable
     {
         DataPath = dataPath ?? Directory.CreateTempSubdirectory("rotmg-test").FullName;
         Application.persistentDataPath = DataPath;
+        Time.time = 0f;
         UnityEngine.Screen.width = 1080;
         UnityEngine.Screen.height = 1920;
         HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + (serverPort == 0 ? FreePort() : serverPort));

@@ -109,4 +109,24 @@ public class UpdateTests
             Assert.Equal("2", File.ReadAllText(Path.Combine(game.DataPath, "DataVersion")));
         }
     }
+
+    [Fact]
+    public void FailedDownloadSavesNothing()
+    {
+        int port = Game.FreePort();
+        WebApplication server = DataServer.Start(port, ServerData);
+        using (var game = new Game(serverPort: port))
+        {
+            game.RunUntilShown("[New Data Update Found!]");
+            ((IDisposable)server).Dispose();
+            Assert.True(Scene.Tap("New Data Update Found!"));
+            for (int i = 0; i < 200; i++)
+            {
+                game.Run(0.02f, 0.02f);
+                System.Threading.Thread.Sleep(5);
+            }
+            Assert.False(File.Exists(Path.Combine(game.DataPath, "DataVersion")));
+            Assert.False(File.Exists(Path.Combine(game.DataPath, "RawData")));
+        }
+    }
 }
