@@ -155,12 +155,16 @@ public class JobTests
             Assert.Contains("Failure. No Transaction Occurred.", game.Screen);
             game.Tap("OK");
 
+            InMobiAndroidManager.onBannerRequestFailedEvent(IMErrorCode.NO_FILL);
             VirtualGoodsStorage.SetBalance(RotmgGuideStoreAssets.FULL_VERSION_LIFETIME_VIRTUALGOOD, 1);
             StoreEvents.OnMarketPurchase(RotmgGuideStoreAssets.FULL_VERSION_LIFETIME_VIRTUALGOOD, "", null);
             game.Run(0.1f);
             Assert.Contains("Purchase/Restore Successful. Full Version Unlocked.", game.Screen);
-            Assert.Contains("[Banner ad removed]", game.Output.ToString());
+            Assert.EndsWith("[Banner ad removed]", game.Output.ToString().Trim());
             game.Tap("OK");
+            game.Output.GetStringBuilder().Clear();
+            game.Run(310f, 1f);
+            Assert.Equal("", game.Output.ToString());
             Assert.DoesNotContain("Purchase/Restore", game.Screen);
             Assert.Equal(0f, Scene.Find<TableView>().transform.parent.FindChild("BannerAd").GetComponent<RectTransform>().sizeDelta.y);
 

@@ -108,20 +108,6 @@ public class RuleTests
     }
 
     [Fact]
-    public void UnlockingStopsTheBannerRetryAndTheInterstitials()
-    {
-        using (var game = new Game())
-        {
-            InMobiAndroidManager.onBannerRequestFailedEvent(IMErrorCode.NO_FILL);
-            VirtualGoodsStorage.SetBalance(RotmgGuideStoreAssets.FULL_VERSION_LIFETIME_VIRTUALGOOD, 1);
-            StoreEvents.OnMarketPurchase(RotmgGuideStoreAssets.FULL_VERSION_LIFETIME_VIRTUALGOOD, "", null);
-            game.Output.GetStringBuilder().Clear();
-            game.Run(310f, 1f);
-            Assert.Equal("", game.Output.ToString());
-        }
-    }
-
-    [Fact]
     public void StoreErrorsShowTheFailureAndOtherItemsAreIgnored()
     {
         using (var game = new Game())
