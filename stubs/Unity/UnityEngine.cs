@@ -51,11 +51,6 @@ namespace UnityEngine
             return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         }
 
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
-        }
-
         /// <summary>
         /// Carried out at the end of the frame.
         /// </summary>
@@ -711,7 +706,6 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
         public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
         public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
@@ -740,11 +734,6 @@ namespace UnityEngine
         public static Vector3 operator *(float d, Vector3 a)
         {
             return a * d;
-        }
-
-        public override string ToString()
-        {
-            return "(" + x + ", " + y + ", " + z + ")";
         }
     }
 
@@ -807,9 +796,7 @@ namespace UnityEngine
 
     public enum TextAnchor
     {
-        UpperLeft,
-        MiddleLeft,
-        MiddleCenter
+        MiddleLeft
     }
 
     public static class Mathf
