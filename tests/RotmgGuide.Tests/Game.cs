@@ -36,6 +36,8 @@ sealed class Game : IDisposable
 
     public string Screen { get { return Scene.Render(); } }
 
+    public string[] Lines { get { return Screen.Split('\n', StringSplitOptions.RemoveEmptyEntries); } }
+
     public static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -58,6 +60,16 @@ sealed class Game : IDisposable
     {
         Assert.True(Scene.Tap(label), "Nothing to tap: " + label + "\n" + Screen);
         Run(1f);
+    }
+
+    /// <summary>
+    /// One touch for one frame.
+    /// </summary>
+    public void Swipe()
+    {
+        Input.touchCount = 1;
+        Run(0.1f);
+        Input.touchCount = 0;
     }
 
     /// <summary>

@@ -11,17 +11,12 @@ using Xunit;
 /// </summary>
 public class JobTests
 {
-    static string[] Lines(Game game)
-    {
-        return game.Screen.Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
-    }
-
     [Fact]
     public void J1_StartShowsTheMainMenuWithItsTitleBar()
     {
         using (var game = new Game())
         {
-            string[] lines = Lines(game);
+            string[] lines = game.Lines;
             Assert.Equal(new[] { "[Info]", "ROTMG Guide", "[Search]", "[Price Guide]", "[All Items]" }, lines.Take(5));
             Assert.Equal(new[] { "[Purchase/Restore Full App]", "[Rate App]", "[Settings]" }, lines.Skip(6).Take(3));
         }
@@ -33,7 +28,7 @@ public class JobTests
         using (var game = new Game())
         {
             game.Tap("Price Guide");
-            string[] lines = Lines(game);
+            string[] lines = game.Lines;
             Assert.Equal("Price Guide", lines[1]);
             Assert.Equal(new[] { "[Potion of Attack (3)]", "<image Potion of Attack>", "[Potion of Defense (4)]" }, lines.Skip(3).Take(3));
             Assert.Equal(new[] { "Greater Potions", "[***Full-Version Only Item***]", "[***Full-Version Only Item***]", "Swords", "[Sword of Acclaim (8)]" }, lines.Skip(10).Take(5));
@@ -51,11 +46,11 @@ public class JobTests
         using (var game = new Game())
         {
             game.Tap("All Items");
-            Assert.Equal(new[] { "[Potions]", "[Weapons]", "[Abilities]", "[Armor]", "[Rings]" }, Lines(game).Skip(3));
+            Assert.Equal(new[] { "[Potions]", "[Weapons]", "[Abilities]", "[Armor]", "[Rings]" }, game.Lines.Skip(3));
 
             game.Tap("Weapons");
             Assert.Contains("The Full Version is required", game.Screen);
-            Assert.Equal("All Items", Lines(game)[1]);
+            Assert.Equal("All Items", game.Lines[1]);
         }
     }
 
@@ -66,7 +61,7 @@ public class JobTests
         {
             game.Tap("Price Guide");
             game.Tap("Potion of Attack");
-            Assert.Equal(new[] { "[Back]", "Item Info", "Potion of Attack", "<image Potion of Attack>", "Value: 3 Type: Stat Potions Nicknames: Att", "Permanently raises Attack by one." }, Lines(game));
+            Assert.Equal(new[] { "[Back]", "Item Info", "Potion of Attack", "<image Potion of Attack>", "Value: 3 Type: Stat Potions Nicknames: Att", "Permanently raises Attack by one." }, game.Lines);
         }
     }
 
@@ -76,7 +71,7 @@ public class JobTests
         using (var game = new Game())
         {
             game.Tap("Search");
-            Assert.Equal("Search Items", Lines(game)[1]);
+            Assert.Equal("Search Items", game.Lines[1]);
             Scene.Type("SWO");
             game.Run(0.3f);
             Scene.Type("R");
@@ -85,15 +80,15 @@ public class JobTests
             Assert.DoesNotContain("Sword", game.Screen.Replace("SWOR", ""));
 
             game.Run(0.3f);
-            Assert.Equal(new[] { "SWOR", "[Sword of Acclaim (8)]", "[Crystal Sword (4)]" }, Lines(game).Skip(2));
+            Assert.Equal(new[] { "SWOR", "[Sword of Acclaim (8)]", "[Crystal Sword (4)]" }, game.Lines.Skip(2));
 
             Scene.Type("");
             game.Run(1f);
-            Assert.Equal(2, Lines(game).Length);
+            Assert.Equal(2, game.Lines.Length);
 
             Scene.Type("zzz");
             game.Run(1f);
-            Assert.Equal("No Results Found", Lines(game).Last());
+            Assert.Equal("No Results Found", game.Lines.Last());
         }
     }
 
@@ -105,19 +100,17 @@ public class JobTests
             Assert.True(Scene.Tap("Price Guide"));
             game.Run(0.3f);
             Assert.False(Scene.Tap("Potion of Attack"));
-            Assert.Equal("ROTMG Guide", Lines(game)[1]);
+            Assert.Equal("ROTMG Guide", game.Lines[1]);
             game.Run(0.3f);
-            Assert.Equal("Price Guide", Lines(game)[1]);
+            Assert.Equal("Price Guide", game.Lines[1]);
 
             game.Tap("Potion of Attack");
             game.Tap("Back");
-            Assert.Equal("Price Guide", Lines(game)[1]);
+            Assert.Equal("Price Guide", game.Lines[1]);
 
-            Input.touchCount = 1;
-            game.Run(0.1f);
-            Input.touchCount = 0;
+            game.Swipe();
             game.Run(1f);
-            Assert.Equal(new[] { "[Info]", "ROTMG Guide", "[Search]", "[Price Guide]" }, Lines(game).Take(4));
+            Assert.Equal(new[] { "[Info]", "ROTMG Guide", "[Search]", "[Price Guide]" }, game.Lines.Take(4));
         }
     }
 
@@ -133,13 +126,13 @@ public class JobTests
             game.Run(0.1f);
             Assert.Contains("[Ring of the Pyramid (4)]", game.Screen);
             Assert.DoesNotContain("Potion of Attack", game.Screen);
-            Assert.Equal("Rings", Lines(game).Last());
+            Assert.Equal("Rings", game.Lines.Last());
 
             Scene.Scroll(-4500f);
             game.Run(0.1f);
             Assert.Contains("[Potion of Attack (3)]", game.Screen);
             Assert.DoesNotContain("Ring of the Pyramid", game.Screen);
-            Assert.Equal("Stat Potions", Lines(game).Last());
+            Assert.Equal("Stat Potions", game.Lines.Last());
         }
     }
 
@@ -173,7 +166,7 @@ public class JobTests
             game.Tap("Back");
             game.Tap("All Items");
             game.Tap("Weapons");
-            Assert.Equal(new[] { "Weapons", "[Search]", "[Sword of Acclaim (8)]", "[Iron Blade]" }, Lines(game).Skip(1).Take(4));
+            Assert.Equal(new[] { "Weapons", "[Search]", "[Sword of Acclaim (8)]", "[Iron Blade]" }, game.Lines.Skip(1).Take(4));
         }
     }
 
@@ -284,19 +277,19 @@ public class JobTests
             int okPressed = 0;
             DialogBoxController.Instance.OpenDialogBox(new DialogBox.Parameters("First", DialogBox.ButtonType.OkCancel, true, () => okPressed++));
             DialogBoxController.Instance.OpenDialogBox(new DialogBox.Parameters("Second", DialogBox.ButtonType.Ok));
-            Assert.Equal(new[] { "First", "[OK]", "[Cancel]" }, Lines(game).Skip(9));
+            Assert.Equal(new[] { "First", "[OK]", "[Cancel]" }, game.Lines.Skip(9));
             game.Tap("OK");
             Assert.Equal(1, okPressed);
-            Assert.Equal("[Settings]", Lines(game).Last());
+            Assert.Equal("[Settings]", game.Lines.Last());
 
             DialogBoxController.Instance.OpenDialogBox(new DialogBox.Parameters("Wait", animatedText: new[] { "Wait", "Wait.", "Wait.." }, secondsPerFrame: 0.5f));
             game.Run(0.5f, 0.25f);
-            Assert.Equal("Wait.", Lines(game).Last());
+            Assert.Equal("Wait.", game.Lines.Last());
             game.Run(1f, 0.25f);
-            Assert.Equal("Wait", Lines(game).Last());
+            Assert.Equal("Wait", game.Lines.Last());
             DialogBoxController.Instance.CloseActiveDialogBox();
             game.Run(0.1f);
-            Assert.Equal("[Settings]", Lines(game).Last());
+            Assert.Equal("[Settings]", game.Lines.Last());
         }
     }
 }

@@ -10,11 +10,6 @@ using Xunit;
 /// </summary>
 public class RuleTests
 {
-    static string[] Lines(Game game)
-    {
-        return game.Screen.Split('\n', StringSplitOptions.RemoveEmptyEntries);
-    }
-
     [Fact]
     public void RebuildingTheTablesDeregistersOldScreensKeepsSizesAndPlacesTheMainMenu()
     {
@@ -23,14 +18,12 @@ public class RuleTests
             game.Tap("Price Guide");
             RotmgController.Instance.UpdateTables();
             RotmgController.Instance.UpdateTables();
-            Assert.Equal("ROTMG Guide", Lines(game)[1]);
+            Assert.Equal("ROTMG Guide", game.Lines[1]);
             Assert.Equal(1800f - 150f, Scene.Find<TableView>().GetComponent<RectTransform>().rect.height);
 
-            Input.touchCount = 1;
-            game.Run(0.1f);
-            Input.touchCount = 0;
+            game.Swipe();
             game.Run(1f);
-            Assert.Equal("ROTMG Guide", Lines(game)[1]);
+            Assert.Equal("ROTMG Guide", game.Lines[1]);
             Assert.DoesNotContain("Potion of Attack", game.Screen);
         }
     }
@@ -116,11 +109,11 @@ public class RuleTests
             StoreEvents.OnMarketPurchase(otherItem, "", null);
             StoreEvents.OnMarketPurchaseCancelled(otherItem);
             game.Run(0.1f);
-            Assert.Equal("[Settings]", Lines(game).Last());
+            Assert.Equal("[Settings]", game.Lines.Last());
 
             StoreEvents.OnUnexpectedErrorInStore("billing unavailable");
             game.Run(0.1f);
-            Assert.Equal(new[] { "Failure. No Transaction Occurred.", "[OK]" }, Lines(game).Skip(9));
+            Assert.Equal(new[] { "Failure. No Transaction Occurred.", "[OK]" }, game.Lines.Skip(9));
         }
     }
 }
