@@ -55,7 +55,7 @@ public static class Scene
         Set(titleBarController, "m_LeftButton", leftButton);
         Set(titleBarController, "m_RightButton", rightButton);
 
-        GameObject content = Child(canvas.transform, "Content", new Vector2(Screen.width, Screen.height - TitleBarHeight * scale));
+        GameObject content = Child(canvas.transform, "Content", new Vector2(Screen.width, 0f));
         ((RectTransform)content.transform).SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, TitleBarHeight * scale, Screen.height - TitleBarHeight * scale);
         Vector2 widgetSize = ((RectTransform)content.transform).sizeDelta;
         GameObject bannerAd = Child(content.transform, "BannerAd", new Vector2(Screen.width, 0f));
@@ -132,7 +132,8 @@ public static class Scene
         if (!roots.SelectMany(root => root.GetComponentsInChildren<GraphicRaycaster>()).All(raycaster => raycaster.enabled))
             return false;
         Button button = roots.SelectMany(root => root.GetComponentsInChildren<Button>())
-            .FirstOrDefault(b => b.interactable && b.GetComponentInChildren<Text>() != null && b.GetComponentInChildren<Text>().text.StartsWith(label, StringComparison.OrdinalIgnoreCase));
+            .Where(b => b.interactable)
+            .FirstOrDefault(b => (b.GetComponentInChildren<Text>()?.text ?? string.Empty).StartsWith(label, StringComparison.OrdinalIgnoreCase));
         if (button == null)
             return false;
         button.onClick.Invoke();
