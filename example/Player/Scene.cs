@@ -124,15 +124,20 @@ public static class Scene
 
     /// <summary>
     /// Taps the first active, interactable button whose label starts with the given text, while
-    /// the canvas takes input. Returns whether a button was tapped.
+    /// the canvas takes input. A shown box's Background, drawn over what comes before it under the
+    /// box's parent, keeps the taps from the buttons there. Returns whether a button was tapped.
     /// </summary>
     public static bool Tap(string label)
     {
         Transform[] roots = Engine.Roots;
         if (!roots.SelectMany(root => root.GetComponentsInChildren<GraphicRaycaster>()).All(raycaster => raycaster.enabled))
             return false;
+        Transform[] drawn = roots.SelectMany(root => root.GetComponentsInChildren<Transform>()).ToArray();
+        Transform background = drawn.LastOrDefault(node => node.name == "Background" && node.GetComponent<Image>() != null);
+        Transform[] covered = background == null ? new Transform[0] : background.parent.parent.GetComponentsInChildren<Transform>();
         Button button = roots.SelectMany(root => root.GetComponentsInChildren<Button>())
             .Where(b => b.interactable)
+            .Where(b => Array.IndexOf(drawn, b.transform) > Array.IndexOf(drawn, background) || !covered.Contains(b.transform))
             .FirstOrDefault(b => (b.GetComponentInChildren<Text>()?.text ?? string.Empty).StartsWith(label, StringComparison.OrdinalIgnoreCase));
         if (button == null)
             return false;

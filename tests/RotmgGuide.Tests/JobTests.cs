@@ -278,6 +278,7 @@ public class JobTests
             DialogBoxController.Instance.OpenDialogBox(new DialogBox.Parameters("First", DialogBox.ButtonType.OkCancel, true, () => okPressed++));
             DialogBoxController.Instance.OpenDialogBox(new DialogBox.Parameters("Second", DialogBox.ButtonType.Ok));
             Assert.Equal(new[] { "First", "[OK]", "[Cancel]" }, game.Lines.Skip(9));
+            Assert.False(Scene.Tap("Settings"));
             game.Tap("OK");
             Assert.Equal(1, okPressed);
             Assert.Equal("[Settings]", game.Lines.Last());

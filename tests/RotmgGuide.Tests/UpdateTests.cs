@@ -77,6 +77,7 @@ public class UpdateTests
         }
         using (var game = new Game(dataPath))
         {
+            game.Tap("Later");
             game.Tap("Price Guide");
             Assert.Contains("[Sword of Splendor (12)]", game.Screen);
         }
