@@ -135,8 +135,8 @@ public static class Scene
         Transform[] drawn = roots.SelectMany(root => root.GetComponentsInChildren<Transform>()).ToArray();
         Transform background = drawn.LastOrDefault(node => node.name == "Background" && node.GetComponent<Image>() != null);
         Transform[] covered = background == null ? new Transform[0] : background.parent.parent.GetComponentsInChildren<Transform>();
-        Button button = roots.SelectMany(root => root.GetComponentsInChildren<Button>())
-            .Where(b => b.interactable)
+        Button button = drawn.Select(node => node.GetComponent<Button>())
+            .Where(b => b != null && b.interactable)
             .Where(b => Array.IndexOf(drawn, b.transform) > Array.IndexOf(drawn, background) || !covered.Contains(b.transform))
             .FirstOrDefault(b => (b.GetComponentInChildren<Text>()?.text ?? string.Empty).StartsWith(label, StringComparison.OrdinalIgnoreCase));
         if (button == null)
