@@ -255,8 +255,9 @@ public class RotmgController : MonoBehaviour {
 	}
 	
 	private void SaveRawDataToFileThenUpdateTableViews (DataDownloader.Data data) {
-		// If the update failed, bail out - no need to save any data
+		// If the update failed, close the progress box and bail out - no need to save any data
 		if (data.RawData == DataDownloader.CONNECTION_ERROR_STRING) {
+			DialogBoxController.Instance.CloseActiveDialogBox ();
 			return;
 		}
 		// Update latest data version number and raw json data

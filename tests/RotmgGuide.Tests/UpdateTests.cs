@@ -112,7 +112,7 @@ public class UpdateTests
     }
 
     [Fact]
-    public void FailedDownloadSavesNothing()
+    public void FailedDownloadSavesNothingAndClosesTheProgressBox()
     {
         int port = Game.FreePort();
         WebApplication server = DataServer.Start(port, ServerData);
@@ -128,6 +128,7 @@ public class UpdateTests
             }
             Assert.False(File.Exists(Path.Combine(game.DataPath, "DataVersion")));
             Assert.False(File.Exists(Path.Combine(game.DataPath, "RawData")));
+            Assert.DoesNotContain("Downloading", game.Screen);
         }
     }
 }
