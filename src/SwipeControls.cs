@@ -7,6 +7,7 @@ public class SwipeControls : MonoBehaviour
     private float SwipeThreshold;
 
     private float lastDeltaTime;
+    private float m_TouchStartX;
 
     private WidgetController m_WidgetController;
 
@@ -30,9 +31,13 @@ public class SwipeControls : MonoBehaviour
     {
         if (Input.touchCount > 0)
         {
-            // Runs on every frame that has at least one touch. Return logs and does nothing when
-            // the back stack is empty.
-            m_WidgetController.Return();
+            // A touch that ends more than SwipeThreshold right of where it began goes back once.
+            // Return logs and does nothing when the back stack is empty.
+            Touch touch = Input.GetTouch(0);
+            if (touch.phase == TouchPhase.Began)
+                m_TouchStartX = touch.position.x;
+            else if (touch.phase == TouchPhase.Ended && touch.position.x - m_TouchStartX > SwipeThreshold)
+                m_WidgetController.Return();
 
             lastDeltaTime = Time.deltaTime;
         }

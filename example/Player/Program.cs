@@ -45,7 +45,6 @@ public static class Program
             double now = clock.Elapsed.TotalSeconds;
             Engine.Step((float)(now - lastFrame));
             lastFrame = now;
-            Input.touchCount = 0;
             if (printAt > 0 && now >= printAt)
             {
                 Console.WriteLine("---------- screen ----------");
@@ -76,7 +75,7 @@ public static class Program
                     Scene.Scroll(float.Parse(argument, CultureInfo.InvariantCulture));
                     break;
                 case "swipe":
-                    Input.touchCount = 1;
+                    Scene.Swipe();
                     break;
                 case "wait":
                     wait = float.Parse(argument, CultureInfo.InvariantCulture);

@@ -176,6 +176,19 @@ public static class Scene
     }
 
     /// <summary>
+    /// A finger put down at a tenth of the screen's width and lifted half a screen further right,
+    /// one frame each.
+    /// </summary>
+    public static void Swipe()
+    {
+        Input.touches = new[] { new Touch { phase = TouchPhase.Began, position = new Vector2(Screen.width * 0.1f, Screen.height / 2f) } };
+        Engine.Step(0.02f);
+        Input.touches = new[] { new Touch { phase = TouchPhase.Ended, position = new Vector2(Screen.width * 0.6f, Screen.height / 2f) } };
+        Engine.Step(0.02f);
+        Input.touches = new Touch[0];
+    }
+
+    /// <summary>
     /// The screen as text: every active Text in hierarchy order, buttons in brackets, images by
     /// name.
     /// </summary>

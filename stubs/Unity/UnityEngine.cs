@@ -900,7 +900,22 @@ namespace UnityEngine
         /// <summary>
         /// Set by the host for the frames a finger is down.
         /// </summary>
-        public static int touchCount { get; set; }
+        public static Touch[] touches { get; set; } = new Touch[0];
+
+        public static int touchCount { get { return touches.Length; } }
+
+        public static Touch GetTouch(int index)
+        {
+            return touches[index];
+        }
+    }
+
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch
+    {
+        public TouchPhase phase { get; set; }
+        public Vector2 position { get; set; }
     }
 
     /// <summary>

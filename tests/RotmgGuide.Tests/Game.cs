@@ -63,16 +63,6 @@ sealed class Game : IDisposable
     }
 
     /// <summary>
-    /// One touch for one frame.
-    /// </summary>
-    public void Swipe()
-    {
-        Input.touchCount = 1;
-        Run(0.1f);
-        Input.touchCount = 0;
-    }
-
-    /// <summary>
     /// Runs frames until the screen shows the text; a download takes real time.
     /// </summary>
     public void RunUntilShown(string text)

@@ -105,11 +105,11 @@ public class JobTests
             Assert.Equal("Price Guide", game.Lines[1]);
 
             game.Tap("Potion of Attack");
-            game.Tap("Back");
+            Scene.Swipe();
+            game.Run(1f);
             Assert.Equal("Price Guide", game.Lines[1]);
 
-            game.Swipe();
-            game.Run(1f);
+            game.Tap("Back");
             Assert.Equal(new[] { "[Info]", "ROTMG Guide", "[Search]", "[Price Guide]" }, game.Lines.Take(4));
         }
     }

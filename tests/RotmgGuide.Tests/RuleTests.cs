@@ -21,7 +21,7 @@ public class RuleTests
             Assert.Equal("ROTMG Guide", game.Lines[1]);
             Assert.Equal(1800f - 150f, Scene.Find<TableView>().GetComponent<RectTransform>().rect.height);
 
-            game.Swipe();
+            Scene.Swipe();
             game.Run(1f);
             Assert.Equal("ROTMG Guide", game.Lines[1]);
             Assert.DoesNotContain("Potion of Attack", game.Screen);
