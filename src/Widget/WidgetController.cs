@@ -202,6 +202,10 @@ namespace Widget
             // tween ends.
             yield return new WaitForSeconds(ScreenSwipeInTime);
 
+            // A widget that Return brought back during the wait is shown again and stays in place.
+            if (widget == m_CurrentWidget)
+                yield break;
+
             // Shifts the widget one screen width aside. PlaceWidgetIn later resets x to 0, so the
             // shifts do not accumulate.
             widget.m_WidgetRectTrans.Translate(Screen.width * (toLeft ? Vector3.left : Vector3.right));

@@ -109,6 +109,13 @@ public class JobTests
             game.Run(1f);
             Assert.Equal("Price Guide", game.Lines[1]);
 
+            Assert.True(Scene.Tap("Potion of Attack"));
+            game.Run(0.2f);
+            Scene.Swipe();
+            game.Run(1f);
+            Assert.Equal("Price Guide", game.Lines[1]);
+            Assert.Contains("[Potion of Attack (3)]", game.Screen);
+
             game.Tap("Back");
             Assert.Equal(new[] { "[Info]", "ROTMG Guide", "[Search]", "[Price Guide]" }, game.Lines.Take(4));
         }
