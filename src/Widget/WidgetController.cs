@@ -169,8 +169,12 @@ namespace Widget
                 return;
 
             // Receives the outgoing widget before m_CurrentWidget is reassigned. The slide-out
-            // completion later reads the popped widget's title.
-            SlideWidgetOut(m_CurrentWidget, false);
+            // completion later reads the popped widget's title. A deregistered current widget
+            // leaves nothing to slide out, so the popped widget's title is set here.
+            if (m_CurrentWidget != null)
+                SlideWidgetOut(m_CurrentWidget, false);
+            else
+                TitleBarController.Instance.SetTitleBar(m_WidgetStack[m_WidgetStack.Count - 1].m_TitleBar);
 
             m_CurrentWidget = m_WidgetStack[m_WidgetStack.Count - 1];
             m_WidgetStack.RemoveAt(m_WidgetStack.Count - 1);

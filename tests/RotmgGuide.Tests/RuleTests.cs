@@ -3,6 +3,7 @@ using System.Linq;
 using Soomla.Store;
 using Table;
 using UnityEngine;
+using Widget;
 using Xunit;
 
 /// <summary>
@@ -25,6 +26,25 @@ public class RuleTests
             game.Run(1f);
             Assert.Equal("ROTMG Guide", game.Lines[1]);
             Assert.DoesNotContain("Potion of Attack", game.Screen);
+        }
+    }
+
+    [Fact]
+    public void ReturnFromADeregisteredScreenShowsTheOneBeneathWithItsTitle()
+    {
+        using (var game = new Game())
+        {
+            game.Tap("Price Guide");
+            RectTransform extraScreen = new GameObject("Extra").AddComponent<RectTransform>();
+            extraScreen.SetParent(Scene.Find<TableView>().transform.parent);
+            var extra = new Widget.Widget(extraScreen, new TitleBar.TitleBarInfo("Extra"));
+            WidgetController.Instance.RegisterWidget(extra);
+            WidgetController.Instance.SelectWidget(extra);
+            game.Run(1f);
+            WidgetController.Instance.DeregisterWidget(extra);
+            WidgetController.Instance.Return();
+            game.Run(1f);
+            Assert.Equal(new[] { "[Back]", "Price Guide", "[Search]" }, game.Lines.Take(3));
         }
     }
 
