@@ -154,6 +154,8 @@ public class InMobiAdsController : MonoBehaviour
 		Debug.Log( "onBannerRequestFailedEvent: " + error );
         // Retries every 10 seconds for as long as requests fail; HideBannerAd stops a pending
         // retry.
+        if( m_RetryBannerCoroutine != null )
+            StopCoroutine( m_RetryBannerCoroutine );
         m_RetryBannerCoroutine = StartCoroutine( DelayThenTryBannerAd() );
     }
 
