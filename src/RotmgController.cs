@@ -677,6 +677,7 @@ public class RotmgController : MonoBehaviour {
 							} else {
 								print (loadTextureWWW.error);
 							}
+							loadTextureWWW.Dispose ();
 						}
 					}
 				}

@@ -1065,5 +1065,12 @@ namespace UnityEngine
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
 
         public Texture2D texture { get { return new Texture2D(Path.GetFileNameWithoutExtension(m_Url)); } }
+
+        /// <summary>
+        /// Holds nothing native here; the download's task is left to the collector.
+        /// </summary>
+        public void Dispose()
+        {
+        }
     }
 }
