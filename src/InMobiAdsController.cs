@@ -85,7 +85,7 @@ public class InMobiAdsController : MonoBehaviour
 		int desiredBannerWidth = 160;
 		// Screen.width is an int, so this is whole-number division before the float halving: width
 		// 1080 gives 6, then 3.0, making a 50-unit banner 150 high. Widths under 160 give 0.
-		m_AdScale = (int)( Screen.width / desiredBannerWidth );
+		m_AdScale = Screen.width / desiredBannerWidth;
 	    m_AdScale = m_AdScale / 2;
 		m_AdSize = InMobiAdSize.Banner;
 	}

@@ -127,7 +127,7 @@ public class RotmgController : MonoBehaviour {
 		SearchTable = SearchTransform.GetComponentInChildren<TableView> ();
 		SettingsTable = SettingsTransform.GetComponent<TableView> ();
 		// Create a duplicate blank Table Widget for adjusting the size of new Table Widgets
-		m_BlankTableTransform = ((GameObject)Instantiate (PriceGuideTransform.gameObject)).GetComponent<RectTransform> ();
+		m_BlankTableTransform = Instantiate (PriceGuideTransform.gameObject).GetComponent<RectTransform> ();
 		m_BlankTableTransform.name = "BlankTableWidget";
 		m_BlankTableTransform.SetParent (PriceGuideTransform.transform.parent);
 	}
@@ -411,7 +411,7 @@ public class RotmgController : MonoBehaviour {
 			Dictionary<string, string[]> categoryData = OtherData [category];
 			// Each category table is cloned from the blank copy and given PriceGuideTransform's
 			// current size and position, so it matches the primary tables after the banner resize.
-			RectTransform tableTransform = ((GameObject)Instantiate (m_BlankTableTransform.gameObject)).GetComponent<RectTransform> ();
+			RectTransform tableTransform = Instantiate (m_BlankTableTransform.gameObject).GetComponent<RectTransform> ();
 			tableTransform.name = category + " Table";
 			tableTransform.SetParent (m_BlankTableTransform.parent);
 			tableTransform.localScale = Vector3.one;
