@@ -20,10 +20,6 @@ public class InterstitialAdsController : MonoBehaviour
     private int m_WidgetChangeCount;
     private float m_TimeOfLastAdDisplayed;
 
-    public InterstitialAdsController()
-    {
-    }
-
     private void Start()
     {
         // If the full version is already unlocked, the component removes itself before subscribing

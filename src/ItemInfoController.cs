@@ -15,10 +15,6 @@ public class ItemInfoController : MonoBehaviour
     [SerializeField]
     private Text m_ItemDescription;
 
-    public ItemInfoController()
-    {
-    }
-
     /// <summary>
     /// Null or empty value, tier, type and nicknames are left out of the info text; each present
     /// line ends in a newline except the last, nicknames.
