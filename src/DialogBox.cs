@@ -82,7 +82,7 @@ public class DialogBox : MonoBehaviour
             m_Text.text = m_Parameters.AnimatedText[textIndex];
             // The modulo wraps the index, e.g. with 3 frames it runs 0, 1, 2, 0.
             textIndex = (textIndex + 1) % m_Parameters.AnimatedText.Length;
-            yield return new WaitForSeconds(m_Parameters.SecondsPerFrame);;
+            yield return new WaitForSeconds(m_Parameters.SecondsPerFrame);
         }
     }
 

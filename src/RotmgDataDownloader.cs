@@ -46,14 +46,14 @@ public class RotmgDataDownloader : MonoBehaviour
     {
         print("Downloading data version...");
 
-        StartCoroutine(DataDownloader.DownloadRawData(RotmgDataDownloader.ROTMG_DATA_VERSION_URL, downloadFinishedCallback));
+        StartCoroutine(DataDownloader.DownloadRawData(ROTMG_DATA_VERSION_URL, downloadFinishedCallback));
     }
 
     public void DownloadRotmgData(Action<DataDownloader.Data> downloadFinishedCallback)
     {
         print("Downloading data...");
 
-        StartCoroutine(DataDownloader.DownloadAndParseJsonData(RotmgDataDownloader.ROTMG_DATA_URL, (data) =>
+        StartCoroutine(DataDownloader.DownloadAndParseJsonData(ROTMG_DATA_URL, (data) =>
         {
             // Pictures are fetched only after parsing succeeds, so the caller's callback receives
             // the data once every image has been checked.
