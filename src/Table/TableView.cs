@@ -309,8 +309,7 @@ namespace Table
 
 		private TableRowOptions CreateCategoryRowOptions (Vector2 localPosition, TableEntry tableEntry)
 		{
-			TableRowOptions options = CreateDefaultRowOptions(localPosition, tableEntry, CategoryRowParams);
-			return options;
+			return CreateDefaultRowOptions(localPosition, tableEntry, CategoryRowParams);
 		}
 
 		private TableRowOptions CreateDefaultRowOptions (Vector2 localPosition, TableEntry tableEntry, RowParameters rowParams = null)
@@ -599,9 +598,7 @@ namespace Table
 			float amountScrolled = m_RowHolderRectTrans.localPosition.y - m_RowHolderStartingPosY;
 			RowChunk rowChunk = m_RowChunks[index];
 
-			bool visible = amountScrolled <= rowChunk.MaxVisibleY && amountScrolled > rowChunk.MinVisibleY;
-			
-			return visible;
+			return amountScrolled <= rowChunk.MaxVisibleY && amountScrolled > rowChunk.MinVisibleY;
 		}
 
 		private void RefreshTitleBar ()
