@@ -87,7 +87,7 @@ namespace Table
 		private List<RowChunk> m_RowChunks = new List<RowChunk>();
 		private int m_RowChunkSize;
 		private int m_CurrentRowChunkIndex = 0;
-		private int m_SecondaryActiveRowChunk;
+		private int m_SecondaryActiveRowChunkIndex;
 		private float m_RowHolderPosYLastFrame = 0f;
 		
 		/// <summary>
@@ -218,7 +218,7 @@ namespace Table
 
 			// Chunk tracking restarts at the top because the chunks are rebuilt from scratch.
 			m_CurrentRowChunkIndex = 0;
-			m_SecondaryActiveRowChunk = 0;
+			m_SecondaryActiveRowChunkIndex = 0;
 		}
 
 		private void CreateTableViewChildObjects ()
@@ -544,32 +544,32 @@ namespace Table
 			if(oldCurrentIndex != m_CurrentRowChunkIndex)
 			{
 				m_RowChunks[oldCurrentIndex].SetActiveRows(false);
-				if(m_SecondaryActiveRowChunk != m_CurrentRowChunkIndex)
+				if(m_SecondaryActiveRowChunkIndex != m_CurrentRowChunkIndex)
 					currentChunk.SetActiveRows(true);
 				else
-					m_SecondaryActiveRowChunk = -1;
+					m_SecondaryActiveRowChunkIndex = -1;
 			}
 
 			// Keeps at most one neighbouring chunk active alongside the current one, preferring
 			// the previous chunk over the next.
-			if(m_SecondaryActiveRowChunk != -1 && RowChunkIsVisible(m_SecondaryActiveRowChunk))
+			if(m_SecondaryActiveRowChunkIndex != -1 && RowChunkIsVisible(m_SecondaryActiveRowChunkIndex))
 			{
 				//do nothing
 			}
 			else if(m_CurrentRowChunkIndex > 0 && RowChunkIsVisible(m_CurrentRowChunkIndex - 1))
 			{
-				m_SecondaryActiveRowChunk = m_CurrentRowChunkIndex - 1;
-				m_RowChunks[m_SecondaryActiveRowChunk].SetActiveRows(true);
+				m_SecondaryActiveRowChunkIndex = m_CurrentRowChunkIndex - 1;
+				m_RowChunks[m_SecondaryActiveRowChunkIndex].SetActiveRows(true);
 			}
 			else if(m_CurrentRowChunkIndex < m_RowChunks.Count - 1 && RowChunkIsVisible(m_CurrentRowChunkIndex + 1))
 			{
-				m_SecondaryActiveRowChunk = m_CurrentRowChunkIndex + 1;
-				m_RowChunks[m_SecondaryActiveRowChunk].SetActiveRows(true);
+				m_SecondaryActiveRowChunkIndex = m_CurrentRowChunkIndex + 1;
+				m_RowChunks[m_SecondaryActiveRowChunkIndex].SetActiveRows(true);
 			}
-			else if(m_SecondaryActiveRowChunk != -1)
+			else if(m_SecondaryActiveRowChunkIndex != -1)
 			{
-				m_RowChunks[m_SecondaryActiveRowChunk].SetActiveRows(false);
-				m_SecondaryActiveRowChunk = -1;
+				m_RowChunks[m_SecondaryActiveRowChunkIndex].SetActiveRows(false);
+				m_SecondaryActiveRowChunkIndex = -1;
 			}
 		}
 
