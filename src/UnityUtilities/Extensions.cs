@@ -25,12 +25,12 @@ namespace UnityUtilities
         {
             // Vector2 is a struct, so the caller's value is unchanged. Floor rounds toward
             // negative infinity, e.g. (2.7, -1.2) becomes (2, -2).
-            Vector2 mirVector = self;
+            Vector2 roundedVector = self;
 
-            mirVector.x = Mathf.Floor(mirVector.x);
-            mirVector.y = Mathf.Floor(mirVector.y);
+            roundedVector.x = Mathf.Floor(roundedVector.x);
+            roundedVector.y = Mathf.Floor(roundedVector.y);
 
-            return mirVector;
+            return roundedVector;
         }
     }
 }
