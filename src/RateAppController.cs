@@ -6,7 +6,7 @@ using UnityEngine;
 public class RateAppController : MonoBehaviour 
 {
 	/// <summary>
-	/// Stored in PlayerPrefs as its int value, with 0 (NotYet) as the default, so the order must
+	/// Stored in PlayerPrefs as its int value, with NotYet as the default, so the order must
 	/// not change.
 	/// </summary>
 	private enum AppRateStatus
@@ -47,7 +47,7 @@ public class RateAppController : MonoBehaviour
 
     private void Start()
     {
-		m_AppRateStatus = (AppRateStatus)PlayerPrefs.GetInt( APP_RATE_STATUS_KEY, 0 );
+		m_AppRateStatus = (AppRateStatus)PlayerPrefs.GetInt( APP_RATE_STATUS_KEY, (int)AppRateStatus.NotYet );
 
         if (m_AppRateStatus != AppRateStatus.NotYet)
             return;
